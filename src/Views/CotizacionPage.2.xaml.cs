@@ -1,10 +1,7 @@
-using VelvoTec.ViewModels;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace VelvoTec.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CotizacionPage : ContentPage
     {
         public CotizacionPage()

@@ -49,7 +49,7 @@ namespace VelvoTec.Views
 			circleIcon.SetDynamicResource (VisualElement.BackgroundColorProperty, "YellowLorvoMex");
 			circleIcon.HorizontalTextAlignment = TextAlignment.Center;
 			circleIcon.Style = (Style)GetStaticResource ("FontIcon");
-			circleIcon.Text = Icon.FACircle;
+			circleIcon.Text = Shared.Icon.FACircle;
 			// Black at 20% alpha darkens the circle so the white wrench stands out against it.
 			circleIcon.TextColor = new Color (0d, 0d, 0d, 0.2d);
 			circleIcon.VerticalTextAlignment = TextAlignment.Center;
@@ -59,7 +59,7 @@ namespace VelvoTec.Views
 				FontSize = 27d,
 				HorizontalTextAlignment = TextAlignment.Center,
 				Style = (Style)GetStaticResource ("FontIcon"),
-				Text = Icon.FAWrench,
+				Text = Shared.Icon.FAWrench,
 				TextColor = Color.White,
 				VerticalTextAlignment = TextAlignment.Center
 			};

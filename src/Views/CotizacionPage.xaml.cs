@@ -27,6 +27,15 @@ namespace VelvoTec.Views
 			_vm = new CotizacionViewModel(idServicio);
 			_vm.PropertyChanged += VmOnPropertyChanged;
 			BindingContext = _vm;
+			ListViewMateriales.ItemTemplate = new DataTemplate(() =>
+			{
+				// Each row's context action deletes its material through the view model.
+				var cell = (ViewCell)LoadDataTemplate();
+				var eliminar = new MenuItem { Text = Translate("Eliminar"), IsDestructive = true, Command = _vm.EliminarCommand };
+				eliminar.SetBinding(MenuItem.CommandParameterProperty, "IdServicioMaterial");
+				cell.ContextActions.Add(eliminar);
+				return cell;
+			});
 			
 			MessagingCenter.Subscribe<AddMaterialViewModel, bool>(this, "MaterialAdded", Callback);
 			

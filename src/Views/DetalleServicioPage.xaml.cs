@@ -1,9 +1,36 @@
+using System;
+using System.Linq;
+using VelvoTec.ViewModel;
 using Xamarin.Forms;
 
 namespace VelvoTec.Views
 {
 	public partial class DetalleServicioPage
 	{
+		private readonly DetalleServicioViewModel _vm;
+
+		public DetalleServicioPage(long idServicio)
+		{
+			NavigationPage.SetHasNavigationBar(this, false);
+			InitializeComponent();
+			CargarPlantillaRecibos();
+			ListViewMateriales.ItemTemplate = CreateConceptoTemplate();
+			CarouselFotos.ItemTemplate = CreateFotoTemplate();
+			_vm = new DetalleServicioViewModel(idServicio);
+			BindingContext = _vm;
+		}
+
+		/// <summary>
+		/// Opens the tapped photo on its own page, once.
+		/// </summary>
+		private void OnTapGestureRecognizerTapped(object sender, EventArgs args)
+		{
+			string link = ((Image)sender).Source.ToString().Replace("Uri: ", "");
+
+			if (!Navigation.NavigationStack.Any(x => x.GetType() == typeof(ImagenPage)) && !Navigation.ModalStack.Any(x => x.GetType() == typeof(ImagenPage)))
+				Navigation.PushAsync(new ImagenPage(link));
+		}
+
 		private void CargarPlantillaRecibos()
 		{
 			// The template factory runs once per cell, so each row gets its own grid and labels

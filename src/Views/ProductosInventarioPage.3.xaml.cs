@@ -5,6 +5,8 @@ namespace VelvoTec.Views
 {
     public partial class ProductosInventarioPage : ContentPage
     {
+        private static object LoadProductoTemplate() => new bm().LoadDataTemplate();
+
         private sealed partial class bm
         {
             /// <summary>

@@ -1,7 +1,5 @@
-using VelvoTec.Controls;
 using VelvoTec.Helpers;
 using VelvoTec.Models;
-using VelvoTec.ViewModels;
 using VelvoTec.Views.Common;
 using System;
 using Xamarin.Forms;
@@ -9,22 +7,12 @@ using Xamarin.Forms.Xaml;
 
 namespace VelvoTec.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProductosInventarioPage : ContentPage
     {
         private Picker AlmacenesPicker;
         private Entry EntryBusqueda;
         private ContentView CvProducto;
         private Entry TxtCantidadAgregar;
-
-        public ProductosInventarioPage()
-        {
-            InitializeComponent();
-
-            // Subscribed only after InitializeComponent, because EntryBusqueda is created there
-            // and would still be null before it.
-            EntryBusqueda.TextChanged += EntryBusqueda_OnTextChanged;
-        }
 
         /// <summary>
         /// Builds the whole page in code. CvProducto is added to rootLayout after mainGrid so the
@@ -385,90 +373,6 @@ namespace VelvoTec.Views
             label.SetBinding(Label.TextProperty, textBinding);
             label.SetDynamicResource(Label.TextColorProperty, "BaseTextColor");
             return label;
-        }
-
-        private void EntryBusqueda_OnTextChanged(object sender, TextChangedEventArgs e)
-        {
-            // BindingContext must be a ProductosInventarioPageViewModel, or this cast throws
-            // InvalidCastException.
-            var vm = (ProductosInventarioPageViewModel)BindingContext;
-            vm.FiltrarProductos(EntryBusqueda.Text);
-        }
-
-        private void Validation()
-        {
-            var vm = (ProductosInventarioPageViewModel)this.BindingContext;
-            vm.Validacion();
-        }
-
-        private void ClosePopupButton_OnClicked(object sender, EventArgs e)
-        {
-            BackgroundColor = new Color(0, 0, 0, 0.15);
-            CvProducto.IsVisible = false;
-        }
-
-        private void AgregarButton_OnClicked(object sender, EventArgs e)
-        {
-            BackgroundColor = new Color(0, 0, 0, 0.15);
-            CvProducto.IsVisible = false;
-            
-            // The flag only becomes true for dot-free input under 6 characters. In that case
-            // adding appends a single '.' when the text has none yet.
-            if (primeCuandoEscribePrecio)
-            {
-                if (TxtCantidadAgregar != null)
-                {
-                    if (!TxtCantidadAgregar.Text.Contains("."))
-                    {
-                        TxtCantidadAgregar.Text += '.';
-                    }
-                }
-            }
-        }
-
-        private void GradientButton_OnClicked(object sender, EventArgs e)
-        {
-            var vm = (ProductosInventarioPageViewModel)this.BindingContext;
-            vm.Filtrar();
-        }
-
-        private void ListView_OnItemTapped(object sender, ItemTappedEventArgs e)
-        {
-            // Dims the page while the overlay is open. Both close paths restore black at 0.15
-            // alpha.
-            BackgroundColor = new Color(0.5, 0.5, 0.5, 0.75);
-            CvProducto.IsVisible = true;
-
-            var vm = (ProductosInventarioPageViewModel)this.BindingContext;
-
-            // The `as` cast leaves the selection null when the tapped item is not a Producto_.
-            vm.ProductoSeleccionado = e.Item as Producto_;
-        }
-
-        bool primeCuandoEscribePrecio;
-        private void TxtCantidadAgregar_TextChanged(object sender, TextChangedEventArgs e)
-        {
-            // Text with no dot and under 7 characters: at exactly 6 the entry loses focus and is
-            // validated, and shorter text sets primeCuandoEscribePrecio. Text with a dot, or 7 or
-            // more characters, is also unfocused and validated.
-            if (!e.NewTextValue.Contains(".") && e.NewTextValue.Length < 7)
-            {
-                if (e.NewTextValue.Length == 6)
-                {
-                    ((Entry)sender).Unfocus();
-
-                    Validation();
-                }
-                else
-                {
-                    primeCuandoEscribePrecio = true;
-                }
-            }
-            else
-            {
-                ((Entry)sender).Unfocus();
-                Validation();
-            }
         }
     }
 }

@@ -10,7 +10,6 @@ using VelvoTec.Views.Templates;
 
 namespace VelvoTec.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ResumenServicioPage : ContentPage
 	{
 		public ResumenServicioPage ()
@@ -133,7 +132,7 @@ namespace VelvoTec.Views
 				FontFamily = (string)FindResource ("IconsFontFamily"),
 				FontSize = 25d,
 				HorizontalOptions = LayoutOptions.CenterAndExpand,
-				Text = Icon.FACamera,
+				Text = Shared.Icon.FACamera,
 				VerticalOptions = LayoutOptions.CenterAndExpand,
 				VerticalTextAlignment = TextAlignment.Center
 			};

@@ -1,5 +1,4 @@
 using VelvoTec.Helpers;
-using VelvoTec.ViewModels;
 using VelvoTec.Views.Common;
 using VelvoTec.Views.Templates;
 using Xamarin.Forms;
@@ -7,14 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace VelvoTec.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ResumenServicioPage : ContentPage
     {
-        public ResumenServicioPage()
-        {
-            InitializeComponent();            
-        }
-
         /// <summary>
         /// Each access builds a new DataTemplate, so each list row gets its own
         /// ResumenMaterialesItemTemplate wrapped in a ViewCell.

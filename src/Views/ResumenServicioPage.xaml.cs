@@ -14,6 +14,9 @@ namespace VelvoTec.Views
         {
             NavigationPage.SetHasNavigationBar(this, false);
             InitializeComponent();
+            ListViewMateriales.HeaderTemplate = new DataTemplate(LoadDataTemplate);
+            ListViewMateriales.ItemTemplate = MaterialesItemTemplate;
+            ListViewMateriales.FooterTemplate = TerminarServicioTemplate;
             viewModel = new ResumenServicioViewModel(idServicio);
             viewModel.PropertyChanged += ViewModelOnPropertyChanged;
             BindingContext = viewModel;

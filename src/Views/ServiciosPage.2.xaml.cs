@@ -6,8 +6,11 @@ namespace VelvoTec.Views
 {
     public partial class ServiciosPage : ContentPage
     {
-        private sealed class ServicioCellTemplate
+        private sealed class FinalizadosTemplateLoader
         {
+            internal ServiciosPage root;
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds a fresh card for each call, wrapped in a MyViewCell. The bindings use
             /// property names as strings, so renaming IdServicio, TipoString, FechaString or
@@ -59,7 +62,7 @@ namespace VelvoTec.Views
 
                 var circleIcon = new FontAwesomeIcon
                 {
-                    Text = Icon.FACircle,
+                    Text = Shared.Icon.FACircle,
                     FontSize = 50,
                     TextColor = new Color(0, 0, 0, 0.2),
                     Style = (Style)Application.Current.Resources["FontIcon"],
@@ -79,7 +82,7 @@ namespace VelvoTec.Views
                 // cell stack in the order they are added.
                 var briefcaseIcon = new FontAwesomeIcon
                 {
-                    Text = Icon.FABriefcase,
+                    Text = Shared.Icon.FABriefcase,
                     FontSize = 24,
                     TextColor = Color.White,
                     Style = (Style)Application.Current.Resources["FontIcon"],

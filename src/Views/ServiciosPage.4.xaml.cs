@@ -1,13 +1,19 @@
 using FFImageLoading.Forms;
 using VelvoTec.Views.Shared;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace VelvoTec.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ServiciosPage : ContentPage
     {
+        private sealed class ServiciosTemplateLoader
+        {
+            internal ServiciosPage root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate() => root.CreateServicioCell();
+        }
+
         /// <summary>
         /// Builds one job row in code; text comes from bindings on the cell's binding context, so
         /// the item must expose IdServicio, TipoString, FechaString and EstatusProveedorString.
@@ -64,7 +70,7 @@ namespace VelvoTec.Views
             // sit over it.
             var circleIcon = new FontAwesomeIcon
             {
-                Text = Icon.FACircle,
+                Text = Shared.Icon.FACircle,
                 FontSize = 50,
                 TextColor = new Color(0, 0, 0, 0.2),
                 Style = (Style)FindStaticResource("FontIcon"),
@@ -81,7 +87,7 @@ namespace VelvoTec.Views
 
             var briefcaseIcon = new FontAwesomeIcon
             {
-                Text = Icon.FABriefcase,
+                Text = Shared.Icon.FABriefcase,
                 FontSize = 24,
                 TextColor = Color.White,
                 Style = (Style)FindStaticResource("FontIcon"),

@@ -1,0 +1,8 @@
+namespace VelvoTec.Entities
+{
+    public class Almacen
+    {
+        public long IdAlmacen { get; set; }
+        public string Nombre { get; set; }
+    }
+}

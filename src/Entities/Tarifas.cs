@@ -1,0 +1,9 @@
+namespace VelvoTec.Entities
+{
+    public class Tarifas
+    {
+        public long IdTarifa { get; set; }
+        public string Descripcion { get; set; }
+        public decimal Monto { get; set; }
+    }
+}
