@@ -392,9 +392,7 @@ namespace VelvoTec.ViewModel
                         resmgr.GetString("ErrorBanco", ci), resmgr.GetString("Ok", ci));
                         return;
                     }
-                    // This check uses the ErrorClabeVacia message but tests User.Correo, which was
-                    // already checked above.
-                    if (string.IsNullOrEmpty(User.Correo))
+                    if (string.IsNullOrEmpty(User.Clabe))
                     {
                         await Application.Current.MainPage.DisplayAlert(resmgr.GetString("Error", ci),
                         resmgr.GetString("ErrorClabeVacia", ci), resmgr.GetString("Ok", ci));
