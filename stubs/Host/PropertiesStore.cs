@@ -1,0 +1,133 @@
+// The phone's stand-in (a console platform for Xamarin.Forms, not a real device):
+// the phone's storage for Application.Properties, kept as JSON in <dataDir>/properties.json.
+// Each value keeps its type (string, bool, int, long, double, ...) across runs.
+// The host provisions the app's API base address: "UrlApi" always holds the api URL given to the Phone.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
+using Xamarin.Forms.Internals;
+
+namespace Host
+{
+    internal sealed class PropertiesStore : IDeserializer
+    {
+        public const string ApiUrlKey = "UrlApi";
+        public const string FileName = "properties.json";
+
+        readonly string _path;
+        readonly string _apiUrl;
+
+        public PropertiesStore(string dataDir, string apiUrl)
+        {
+            _path = Path.Combine(dataDir, FileName);
+            _apiUrl = apiUrl;
+        }
+
+        public Task<IDictionary<string, object>> DeserializePropertiesAsync()
+        {
+            IDictionary<string, object> properties = Load(_path);
+            properties[ApiUrlKey] = _apiUrl;
+            return Task.FromResult(properties);
+        }
+
+        public Task SerializePropertiesAsync(IDictionary<string, object> properties)
+        {
+            var root = new JsonObject();
+            foreach (var pair in properties)
+            {
+                var entry = ToEntry(pair.Value);
+                if (entry == null)
+                {
+                    Console.WriteLine($"WARNING: Application.Properties[\"{pair.Key}\"] holds a {pair.Value.GetType().Name}, which a phone does not persist; skipped");
+                    continue;
+                }
+                root[pair.Key] = entry;
+            }
+            Directory.CreateDirectory(Path.GetDirectoryName(_path));
+            var temp = _path + ".tmp";
+            File.WriteAllText(temp, root.ToJsonString(new JsonSerializerOptions { WriteIndented = true }));
+            File.Move(temp, _path, overwrite: true);
+            return Task.CompletedTask;
+        }
+
+        static Dictionary<string, object> Load(string path)
+        {
+            var result = new Dictionary<string, object>();
+            if (!File.Exists(path))
+                return result;
+            try
+            {
+                var root = JsonNode.Parse(File.ReadAllText(path)) as JsonObject;
+                if (root == null)
+                    return result;
+                foreach (var pair in root)
+                {
+                    if (pair.Value is JsonObject entry && TryFromEntry(entry, out var value))
+                        result[pair.Key] = value;
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine($"WARNING: {path} could not be read ({ex.Message}); starting with empty properties");
+            }
+            return result;
+        }
+
+        static JsonObject ToEntry(object value)
+        {
+            string type;
+            JsonNode node;
+            switch (value)
+            {
+                case null: type = "null"; node = null; break;
+                case string s: type = "string"; node = JsonValue.Create(s); break;
+                case bool b: type = "bool"; node = JsonValue.Create(b); break;
+                case int i: type = "int"; node = JsonValue.Create(i); break;
+                case long l: type = "long"; node = JsonValue.Create(l); break;
+                case short sh: type = "short"; node = JsonValue.Create(sh); break;
+                case byte by: type = "byte"; node = JsonValue.Create(by); break;
+                case double d: type = "double"; node = JsonValue.Create(d.ToString("R", CultureInfo.InvariantCulture)); break;
+                case float f: type = "float"; node = JsonValue.Create(f.ToString("R", CultureInfo.InvariantCulture)); break;
+                case decimal m: type = "decimal"; node = JsonValue.Create(m.ToString(CultureInfo.InvariantCulture)); break;
+                case DateTime dt: type = "datetime"; node = JsonValue.Create(dt.ToString("O", CultureInfo.InvariantCulture)); break;
+                case DateTimeOffset dto: type = "datetimeoffset"; node = JsonValue.Create(dto.ToString("O", CultureInfo.InvariantCulture)); break;
+                case TimeSpan ts: type = "timespan"; node = JsonValue.Create(ts.ToString("c", CultureInfo.InvariantCulture)); break;
+                case Guid g: type = "guid"; node = JsonValue.Create(g.ToString()); break;
+                case char c: type = "char"; node = JsonValue.Create(c.ToString()); break;
+                default: return null;
+            }
+            return new JsonObject { ["type"] = type, ["value"] = node };
+        }
+
+        static bool TryFromEntry(JsonObject entry, out object value)
+        {
+            value = null;
+            var type = (string)entry["type"];
+            var node = entry["value"];
+            var inv = CultureInfo.InvariantCulture;
+            switch (type)
+            {
+                case "null": value = null; return true;
+                case "string": value = (string)node; return true;
+                case "bool": value = (bool)node; return true;
+                case "int": value = (int)node; return true;
+                case "long": value = (long)node; return true;
+                case "short": value = (short)node; return true;
+                case "byte": value = (byte)node; return true;
+                case "double": value = double.Parse((string)node, inv); return true;
+                case "float": value = float.Parse((string)node, inv); return true;
+                case "decimal": value = decimal.Parse((string)node, inv); return true;
+                case "datetime": value = DateTime.Parse((string)node, inv, DateTimeStyles.RoundtripKind); return true;
+                case "datetimeoffset": value = DateTimeOffset.Parse((string)node, inv, DateTimeStyles.RoundtripKind); return true;
+                case "timespan": value = TimeSpan.ParseExact((string)node, "c", inv); return true;
+                case "guid": value = Guid.Parse((string)node); return true;
+                case "char": value = ((string)node)[0]; return true;
+                default: return false;
+            }
+        }
+    }
+}
