@@ -70,12 +70,14 @@ namespace VelvoTec.Views
                 IsDraggable = false
             };
 
+            map.Pins.Clear();
             map.Pins.Add(pin);
 
             map.HasRotationEnabled = false;
             map.HasScrollEnabled = false;
             map.HasZoomEnabled = false;
 
+            map.MapClicked -= Map_MapClicked;
             map.MapClicked += Map_MapClicked;
 
             map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(latitud, longitud), Xamarin.Forms.GoogleMaps.Distance.FromMeters(50)), true);
