@@ -72,6 +72,31 @@ namespace VelvoTec.Tests
             Assert.True(Phone.WaitFor(() => Phone.Screen().Contains(text), Wait), $"'{text}' never showed:\n" + Screen);
         }
 
+        /// <summary>
+        /// The number of the first numbered line at or after the first line that holds text,
+        /// or before it when before is set.
+        /// </summary>
+        public int Number(string text, bool before = false)
+        {
+            var lines = Screen.Split('\n').ToList();
+            int at = lines.FindIndex(l => l.Contains(text));
+            Assert.True(at >= 0, $"'{text}' is not on the screen:\n" + Screen);
+            var numbered = before
+                ? lines.Take(at).LastOrDefault(l => l.TrimStart().StartsWith("["))
+                : lines.Skip(at).FirstOrDefault(l => l.TrimStart().StartsWith("["));
+            return int.Parse(numbered.TrimStart().Substring(1).Split(']')[0]);
+        }
+
+        /// <summary>Opens the tab's upcoming or finished service and picks from its sheet.</summary>
+        public void AbrirServicio(string id, string opcion = null)
+        {
+            Phone.Tab(2);
+            Until(id + " |");
+            Phone.TapText(id + " |");
+            if (opcion != null)
+                Expect("Más opciones", opcion);
+        }
+
         public Account Cuenta(string correo = Correo)
         {
             lock (State.Sync)
