@@ -1,6 +1,6 @@
 // The phone's stand-in (a console platform for Xamarin.Forms, not a real device):
-// a dialog the phone shows over the app: DisplayAlert, DisplayActionSheet, DisplayPromptAsync,
-// or the list a Picker / DatePicker / TimePicker opens when tapped. It waits for Phone.Answer.
+// a dialog the phone shows over the app: DisplayAlert, DisplayActionSheet,
+// or the list a Picker / TimePicker opens when tapped. It waits for Phone.Answer.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,15 +21,13 @@ namespace Host
         readonly Func<string, bool> _resolve;
 
         internal Alert(AlertKind kind, string title, string message, IEnumerable<string> buttons, Func<string, bool> resolve,
-            string accept = null, string cancel = null, string destruction = null, string placeholder = null, string initialValue = null)
+            string cancel = null, string placeholder = null, string initialValue = null)
         {
             Kind = kind;
             Title = title;
             Message = message;
             Buttons = (buttons ?? Enumerable.Empty<string>()).Where(b => b != null).ToList();
-            Accept = accept;
             Cancel = cancel;
-            Destruction = destruction;
             Placeholder = placeholder;
             InitialValue = initialValue;
             _resolve = resolve;
@@ -44,11 +42,7 @@ namespace Host
         /// <summary>The buttons in the order they are numbered (1-based) on screen.</summary>
         public IReadOnlyList<string> Buttons { get; }
 
-        public string Accept { get; }
-
         public string Cancel { get; }
-
-        public string Destruction { get; }
 
         /// <summary>For prompts: the text box's placeholder and starting text.</summary>
         public string Placeholder { get; }

@@ -12,12 +12,10 @@ namespace Host
         const string Help =
 @"commands:
   N            tap [N] (press a button, toggle a switch, open a picker, tap a row / menu item / link)
-  N text       type text into entry [N] (then Completed), or pick text / number in picker [N], set a date / time
+  N text       type text into entry [N] (then Completed), or pick text / number in picker [N], set a time
   back         the phone's back button
   refresh      pull down to refresh the list shown
   tab N        select tab N
-  menu         open / close the flyout menu
-  wait [S]     let the app work for S seconds (default 3), then show the screen
   (empty)      show the screen again
   help         this text
   quit         leave (the app goes to sleep and saves its properties)
@@ -27,7 +25,6 @@ while a dialog shows, the next input answers it: a button's number or text (for 
         {
             string api = Environment.GetEnvironmentVariable(envPrefix + "_API");
             string data = Environment.GetEnvironmentVariable(envPrefix + "_DATA");
-            string culture = Environment.GetEnvironmentVariable(envPrefix + "_CULTURE") ?? defaultCulture;
             for (int i = 0; i < args.Length; i++)
             {
                 switch (args[i])
@@ -38,39 +35,26 @@ while a dialog shows, the next input answers it: a button's number or text (for 
                     case "--data" when i + 1 < args.Length:
                         data = args[++i];
                         break;
-                    case "--culture" when i + 1 < args.Length:
-                        culture = args[++i];
-                        break;
                     case "-h":
                     case "--help":
-                        PrintUsage(Console.Out, appName, envPrefix, dataDirName, defaultCulture);
+                        PrintUsage(Console.Out, appName, envPrefix, dataDirName);
                         return 0;
                     default:
                         Console.Error.WriteLine($"unknown argument: {args[i]}");
-                        PrintUsage(Console.Error, appName, envPrefix, dataDirName, defaultCulture);
+                        PrintUsage(Console.Error, appName, envPrefix, dataDirName);
                         return 2;
                 }
             }
             if (string.IsNullOrWhiteSpace(api))
             {
-                PrintUsage(Console.Error, appName, envPrefix, dataDirName, defaultCulture);
+                PrintUsage(Console.Error, appName, envPrefix, dataDirName);
                 return 2;
             }
             if (string.IsNullOrWhiteSpace(data))
                 data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), dataDirName);
 
-            if (!string.IsNullOrWhiteSpace(culture))
-            {
-                try
-                {
-                    Phone.Culture = new System.Globalization.CultureInfo(culture);
-                }
-                catch (System.Globalization.CultureNotFoundException)
-                {
-                    Console.Error.WriteLine($"unknown culture: {culture}");
-                    return 2;
-                }
-            }
+            if (!string.IsNullOrWhiteSpace(defaultCulture))
+                Phone.Culture = new System.Globalization.CultureInfo(defaultCulture);
 
             Console.WriteLine($"{appName} on the phone stand-in (api {api}, data {Path.GetFullPath(data)}); type help for commands");
             Phone phone;
@@ -88,7 +72,7 @@ while a dialog shows, the next input answers it: a button's number or text (for 
             using (phone)
             {
                 Show(phone);
-                while (!phone.HasQuit)
+                while (true)
                 {
                     Console.Write("> ");
                     var line = Console.ReadLine();
@@ -112,8 +96,6 @@ while a dialog shows, the next input answers it: a button's number or text (for 
                         Console.WriteLine("?? " + ex.Message);
                         continue;
                     }
-                    if (phone.HasQuit)
-                        break;
                     Show(phone);
                 }
             }
@@ -137,16 +119,6 @@ while a dialog shows, the next input answers it: a button's number or text (for 
             var space = line.IndexOf(' ');
             var word = space < 0 ? line : line.Substring(0, space);
             var rest = space < 0 ? "" : line.Substring(space + 1);
-            if (word == "wait")
-            {
-                double seconds = 3;
-                if (rest.Length > 0 && !double.TryParse(rest, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds))
-                    throw new ArgumentException("wait takes a number of seconds");
-                System.Threading.Thread.Sleep(TimeSpan.FromSeconds(Math.Max(0, seconds)));
-                phone.Settle();
-                return true;
-            }
-
             if (phone.PendingAlert != null)
             {
                 if (line == "back")
@@ -163,9 +135,6 @@ while a dialog shows, the next input answers it: a button's number or text (for 
                     return true;
                 case "refresh":
                     phone.Refresh();
-                    return true;
-                case "menu":
-                    phone.ToggleFlyout();
                     return true;
                 case "tab" when int.TryParse(rest.Trim(), out int tab):
                     phone.Tab(tab);
@@ -188,12 +157,11 @@ while a dialog shows, the next input answers it: a button's number or text (for 
             Console.WriteLine(phone.Screen());
         }
 
-        static void PrintUsage(TextWriter writer, string appName, string envPrefix, string dataDirName, string defaultCulture)
+        static void PrintUsage(TextWriter writer, string appName, string envPrefix, string dataDirName)
         {
-            writer.WriteLine($"usage: dotnet run --project stubs/Host -- --api URL [--data DIR] [--culture NAME]");
+            writer.WriteLine($"usage: dotnet run --project stubs/Host -- --api URL [--data DIR]");
             writer.WriteLine($"  --api URL   the {appName} API base address ({envPrefix}_API works too); required");
             writer.WriteLine($"  --data DIR  where the phone keeps the app's data ({envPrefix}_DATA works too; default ~/{dataDirName})");
-            writer.WriteLine($"  --culture NAME  the phone's locale ({envPrefix}_CULTURE works too; default {defaultCulture ?? "the system's"})");
             writer.WriteLine();
             writer.WriteLine(Help);
         }

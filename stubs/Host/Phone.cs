@@ -29,7 +29,6 @@ namespace Host
         RenderResult _lastRender;
         VisualElement _focused;
         volatile bool _disposed;
-        volatile bool _quitRequested;
 
         internal static Phone Current { get; private set; }
 
@@ -69,9 +68,6 @@ namespace Host
 
         /// <summary>Where host notes (ERROR, OPEN URI, ...) go; the console by default.</summary>
         public Action<string> Log { get; set; } = Console.WriteLine;
-
-        /// <summary>True once the app called Application.Quit (or the phone was disposed).</summary>
-        public bool HasQuit => _quitRequested || _disposed;
 
         public IReadOnlyList<string> OpenedUris
         {
@@ -193,26 +189,16 @@ namespace Host
             }
         }
 
-        internal void OnQuitRequested()
-        {
-            if (_quitRequested)
-                return;
-            _quitRequested = true;
-            Note("the app asked to quit");
-        }
-
         void Subscribe()
         {
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => OnMainThread(() => OnAlert(page, args)));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => OnMainThread(() => OnActionSheet(page, args)));
-            MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (page, args) => OnMainThread(() => OnPrompt(page, args)));
         }
 
         void Unsubscribe()
         {
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
-            MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
         }
 
         static void OnMainThread(Action action)
@@ -300,9 +286,6 @@ namespace Host
                 chain.Add(page);
                 switch (page)
                 {
-                    case FlyoutPage flyout:
-                        page = flyout.IsPresented ? flyout.Flyout : flyout.Detail;
-                        break;
                     case IPageContainer<Page> container:
                         page = container.CurrentPage;
                         break;
@@ -323,11 +306,6 @@ namespace Host
                     return;
                 foreach (var child in ((IElementController)page).LogicalChildren.OfType<Page>().ToList())
                     Walk(child);
-                if (page is FlyoutPage flyout)
-                {
-                    Walk(flyout.Flyout);
-                    Walk(flyout.Detail);
-                }
                 if (page is IPageContainer<Page> container)
                     Walk(container.CurrentPage);
             }
@@ -436,7 +414,7 @@ namespace Host
                     return false;
                 args.SetResult(args.Accept != null && button == args.Accept);
                 return true;
-            }, accept: args.Accept, cancel: args.Cancel);
+            }, cancel: args.Cancel);
             ShowDialog(alert);
         }
 
@@ -467,29 +445,7 @@ namespace Host
                     return false;
                 args.SetResult(button);
                 return true;
-            }, cancel: args.Cancel, destruction: args.Destruction);
-            ShowDialog(alert);
-        }
-
-        void OnPrompt(Page page, PromptArguments args)
-        {
-            if (!IsAttached(page))
-            {
-                Note($"prompt \"{args.Title}\" came from a page that is not in the app any more; a phone does not show it");
-                return;
-            }
-            var alert = new Alert(AlertKind.Prompt, args.Title, args.Message, new[] { args.Accept, args.Cancel }, answer =>
-            {
-                if (answer == null || (args.Cancel != null && string.Equals(answer.Trim(), args.Cancel.Trim(), StringComparison.OrdinalIgnoreCase)))
-                {
-                    args.SetResult(null);
-                    return true;
-                }
-                if (args.MaxLength >= 0 && answer.Length > args.MaxLength)
-                    answer = answer.Substring(0, args.MaxLength);
-                args.SetResult(answer);
-                return true;
-            }, accept: args.Accept, cancel: args.Cancel, placeholder: args.Placeholder, initialValue: args.InitialValue);
+            }, cancel: args.Cancel);
             ShowDialog(alert);
         }
 
@@ -595,7 +551,7 @@ namespace Host
             Guard(target.Tap);
         });
 
-        /// <summary>Types into [n] (an entry / editor: its text, then Completed) or picks in [n] (a picker, date, time).</summary>
+        /// <summary>Types into [n] (an entry / editor: its text, then Completed) or picks in [n] (a picker, time).</summary>
         public void Type(int n, string text) => Act(() =>
         {
             var target = TargetOf(n);
@@ -682,7 +638,7 @@ namespace Host
             Settle();
         }
 
-        /// <summary>Pull-to-refresh on the first list (or RefreshView) on screen that allows it.</summary>
+        /// <summary>Pull-to-refresh on the first list on screen that allows it.</summary>
         public void Refresh() => Act(() =>
         {
             var render = Render();
@@ -700,14 +656,6 @@ namespace Host
                 throw new ArgumentOutOfRangeException(nameof(n), $"there are {tabs.Children.Count} tabs");
             var page = tabs.Children[n - 1];
             Guard(() => tabs.CurrentPage = page);
-        });
-
-        /// <summary>Opens or closes the flyout of a FlyoutPage shown.</summary>
-        public void ToggleFlyout() => Act(() =>
-        {
-            var flyout = ComputeChain().OfType<FlyoutPage>().LastOrDefault()
-                ?? throw new InvalidOperationException("no flyout menu on the screen");
-            Guard(() => flyout.IsPresented = !flyout.IsPresented);
         });
 
         // ------------------------------------------------------------------ waiting and the main thread

@@ -1,10 +1,9 @@
 // The phone's stand-in (a console platform for Xamarin.Forms, not a real device):
 // the phone's storage for Application.Properties, kept as JSON in <dataDir>/properties.json.
-// Each value keeps its type (string, bool, int, long, double, ...) across runs.
+// Each value keeps its type (string, bool, int) across runs.
 // The host provisions the app's API base address: "UrlApi" always holds the api URL given to the Phone.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -87,17 +86,6 @@ namespace Host
                 case string s: type = "string"; node = JsonValue.Create(s); break;
                 case bool b: type = "bool"; node = JsonValue.Create(b); break;
                 case int i: type = "int"; node = JsonValue.Create(i); break;
-                case long l: type = "long"; node = JsonValue.Create(l); break;
-                case short sh: type = "short"; node = JsonValue.Create(sh); break;
-                case byte by: type = "byte"; node = JsonValue.Create(by); break;
-                case double d: type = "double"; node = JsonValue.Create(d.ToString("R", CultureInfo.InvariantCulture)); break;
-                case float f: type = "float"; node = JsonValue.Create(f.ToString("R", CultureInfo.InvariantCulture)); break;
-                case decimal m: type = "decimal"; node = JsonValue.Create(m.ToString(CultureInfo.InvariantCulture)); break;
-                case DateTime dt: type = "datetime"; node = JsonValue.Create(dt.ToString("O", CultureInfo.InvariantCulture)); break;
-                case DateTimeOffset dto: type = "datetimeoffset"; node = JsonValue.Create(dto.ToString("O", CultureInfo.InvariantCulture)); break;
-                case TimeSpan ts: type = "timespan"; node = JsonValue.Create(ts.ToString("c", CultureInfo.InvariantCulture)); break;
-                case Guid g: type = "guid"; node = JsonValue.Create(g.ToString()); break;
-                case char c: type = "char"; node = JsonValue.Create(c.ToString()); break;
                 default: return null;
             }
             return new JsonObject { ["type"] = type, ["value"] = node };
@@ -108,24 +96,12 @@ namespace Host
             value = null;
             var type = (string)entry["type"];
             var node = entry["value"];
-            var inv = CultureInfo.InvariantCulture;
             switch (type)
             {
                 case "null": value = null; return true;
                 case "string": value = (string)node; return true;
                 case "bool": value = (bool)node; return true;
                 case "int": value = (int)node; return true;
-                case "long": value = (long)node; return true;
-                case "short": value = (short)node; return true;
-                case "byte": value = (byte)node; return true;
-                case "double": value = double.Parse((string)node, inv); return true;
-                case "float": value = float.Parse((string)node, inv); return true;
-                case "decimal": value = decimal.Parse((string)node, inv); return true;
-                case "datetime": value = DateTime.Parse((string)node, inv, DateTimeStyles.RoundtripKind); return true;
-                case "datetimeoffset": value = DateTimeOffset.Parse((string)node, inv, DateTimeStyles.RoundtripKind); return true;
-                case "timespan": value = TimeSpan.ParseExact((string)node, "c", inv); return true;
-                case "guid": value = Guid.Parse((string)node); return true;
-                case "char": value = ((string)node)[0]; return true;
                 default: return false;
             }
         }

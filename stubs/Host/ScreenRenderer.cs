@@ -9,7 +9,6 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
-using System.Text.RegularExpressions;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -43,7 +42,7 @@ namespace Host
         public readonly List<Target> Targets = new List<Target>();
         /// <summary>Events the platform raises because something was shown (ItemAppearing, ...), run after the render.</summary>
         public readonly List<Action> After = new List<Action>();
-        /// <summary>Pull-to-refresh actions of the lists / RefreshViews on screen, in screen order.</summary>
+        /// <summary>Pull-to-refresh actions of the lists on screen, in screen order.</summary>
         public readonly List<Action> Refreshers = new List<Action>();
         public string Text;
     }
@@ -57,7 +56,6 @@ namespace Host
         readonly ConditionalWeakTable<ListView, ListCache> _lists = new ConditionalWeakTable<ListView, ListCache>();
         readonly ConditionalWeakTable<ItemsView, ItemsCache> _itemsViews = new ConditionalWeakTable<ItemsView, ItemsCache>();
         readonly ConditionalWeakTable<WebView, StrongBox<string>> _webUrls = new ConditionalWeakTable<WebView, StrongBox<string>>();
-        readonly ConditionalWeakTable<VisualElement, object> _focusHooks = new ConditionalWeakTable<VisualElement, object>();
         RenderResult _r;
 
         public ScreenRenderer(Phone phone) => _phone = phone;
@@ -97,8 +95,6 @@ namespace Host
         {
             public object Source;
             public readonly Dictionary<(object, int), View> Views = new Dictionary<(object, int), View>(ItemKeyComparer.Instance);
-            public readonly HashSet<(object, int)> Appeared = new HashSet<(object, int)>(ItemKeyComparer.Instance);
-            public readonly Dictionary<string, (object Data, View View)> Extras = new Dictionary<string, (object, View)>();
         }
 
         /// <summary>Counts how often each item was met in one list during this render (so equal items get their own rows).</summary>
@@ -158,10 +154,6 @@ namespace Host
             bool modal = (app?.NavigationProxy?.ModalStack?.Count ?? 0) > 0;
             Plain(ctx, $"=== {(back ? "< " : "")}{OneLine(title)} ==={(modal ? " (modal)" : "")}");
 
-            if (nav?.CurrentPage != null && NavigationPage.GetHasNavigationBar(nav.CurrentPage)
-                && NavigationPage.GetTitleView(nav.CurrentPage) is View titleView)
-                RenderElement(titleView, ctx);
-
             var tabs = chain.OfType<TabbedPage>().LastOrDefault();
             if (tabs != null)
             {
@@ -171,34 +163,13 @@ namespace Host
                     parts.Add($"tab {i + 1}: {TabTitle(children[i])}{(children[i] == tabs.CurrentPage ? "*" : "")}");
                 Plain(ctx, string.Join(" | ", parts));
             }
-
-            foreach (var page in chain)
-            {
-                foreach (var item in page.ToolbarItems)
-                {
-                    var text = !string.IsNullOrEmpty(item.Text) ? item.Text : ImageText(item.IconImageSource) ?? "toolbar item";
-                    var menu = item;
-                    Numbered(ctx, item, $"{{toolbar: {OneLine(text)}}}{(item.IsEnabled ? "" : " (disabled)")}",
-                        () => { if (menu.IsEnabled) ((IMenuItemController)menu).Activate(); else _phone.Note($"toolbar item \"{menu.Text}\" is disabled"); },
-                        null);
-                }
-            }
-
-            if (chain.Any(p => p.IsBusy))
-                Plain(ctx, "(cargando...)");
         }
 
         static string TabTitle(Page page)
         {
             if (!string.IsNullOrEmpty(page.Title))
                 return OneLine(page.Title);
-            if (page is NavigationPage nav)
-            {
-                var inner = nav.RootPage?.Title ?? nav.CurrentPage?.Title;
-                if (!string.IsNullOrEmpty(inner))
-                    return OneLine(inner);
-            }
-            return ImageText(page.IconImageSource) ?? "[" + page.GetType().Name + "]";
+            return "[" + page.GetType().Name + "]";
         }
 
         // ------------------------------------------------------------------ output helpers
@@ -229,16 +200,14 @@ namespace Host
         }
 
         /// <summary>A numbered line whose text is the plain texts of what the body renders; numbered things inside follow, indented.</summary>
-        Target Container(Ctx ctx, Element element, Action tap, Action<Ctx> body, Func<string, string> decorate = null, Action<string> type = null)
+        Target Container(Ctx ctx, Element element, Action tap, Action<Ctx> body)
         {
-            var target = NewTarget(element, tap, type);
+            var target = NewTarget(element, tap, null);
             var line = new ScreenLine { Indent = ctx.Indent, Target = target };
             _r.Lines.Add(line);
             var inner = new Ctx(ctx.Indent + IndentStep, new List<string>());
             body(inner);
             var text = inner.Summary.Count > 0 ? string.Join(" | ", inner.Summary) : "(tap)";
-            if (decorate != null)
-                text = decorate(text);
             target.Text = text;
             line.Text = $"[{target.Number}] {text}";
             return target;
@@ -304,7 +273,7 @@ namespace Host
             }
 
             var view = element as View;
-            Action gestures = view != null && !view.InputTransparent && HasTap(view) ? () => SendTaps(view, view.GestureRecognizers) : (Action)null;
+            Action gestures = view != null && HasTap(view) ? () => SendTaps(view, view.GestureRecognizers) : (Action)null;
 
             if (view != null && IsOfType(view, "Xamarin.Forms.GoogleMaps.Map"))
             {
@@ -326,41 +295,20 @@ namespace Host
                 case Button button:
                     RenderButton(button, ctx);
                     return;
-                case ImageButton imageButton:
-                    RenderImageButton(imageButton, ctx);
-                    return;
                 case Entry entry:
                     RenderInput(entry, ctx, "entry", entry.IsPassword, () => entry.SendCompleted());
                     return;
                 case Editor editor:
                     RenderInput(editor, ctx, "editor", false, () => editor.SendCompleted());
                     return;
-                case SearchBar searchBar:
-                    RenderInput(searchBar, ctx, "search", false, () => searchBar.OnSearchButtonPressed());
-                    return;
                 case Switch toggle:
                     RenderToggle(toggle, ctx, toggle.IsToggled ? "[x]" : "[ ]", Switch.IsToggledProperty, !toggle.IsToggled);
-                    return;
-                case CheckBox check:
-                    RenderToggle(check, ctx, check.IsChecked ? "[x]" : "[ ]", CheckBox.IsCheckedProperty, !check.IsChecked);
-                    return;
-                case RadioButton radio:
-                    RenderToggle(radio, ctx, (radio.IsChecked ? "(o) " : "( ) ") + RadioText(radio), RadioButton.IsCheckedProperty, true);
                     return;
                 case Picker picker:
                     RenderPicker(picker, ctx);
                     return;
-                case DatePicker datePicker:
-                    RenderDatePicker(datePicker, ctx);
-                    return;
                 case TimePicker timePicker:
                     RenderTimePicker(timePicker, ctx);
-                    return;
-                case Slider slider:
-                    RenderSlider(slider, ctx);
-                    return;
-                case Stepper stepper:
-                    RenderStepper(stepper, ctx);
                     return;
                 case Image image:
                     Leaf(ctx, image, ImageText(image.Source), gestures);
@@ -371,37 +319,21 @@ namespace Host
                 case ActivityIndicator indicator:
                     Leaf(ctx, indicator, indicator.IsRunning ? "(cargando...)" : null, gestures);
                     return;
-                case ProgressBar progress:
-                    Leaf(ctx, progress, $"<progress: {progress.Progress * 100:0}%>", gestures);
-                    return;
                 case ListView list:
                     RenderListView(list, ctx);
-                    return;
-                case TableView table:
-                    RenderTableView(table, ctx);
                     return;
                 case ItemsView items:
                     RenderItemsView(items, ctx);
                     return;
                 case BoxView _:
-                case Xamarin.Forms.Shapes.Shape _:
                     Leaf(ctx, view, null, gestures);
                     return;
-                case RefreshView refresh:
-                    if (refresh.IsRefreshing)
-                        Plain(ctx, "(cargando...)");
-                    else if (refresh.IsEnabled)
-                        _r.Refreshers.Add(() => refresh.SetValueFromRenderer(RefreshView.IsRefreshingProperty, true));
-                    break;
             }
 
             if (gestures != null)
                 Container(ctx, element, gestures, inner => RenderChildren(element, inner));
             else
                 RenderChildren(element, ctx);
-
-            if (element is SwipeView swipe)
-                RenderSwipeItems(swipe, ctx);
         }
 
         // ------------------------------------------------------------------ taps
@@ -435,12 +367,7 @@ namespace Host
 
         static string LabelText(Label label)
         {
-            string text = label.FormattedText != null
-                ? string.Concat(label.FormattedText.Spans.Select(s => s.Text))
-                : label.Text;
-            if (label.TextType == TextType.Html && text != null)
-                text = System.Net.WebUtility.HtmlDecode(Regex.Replace(text, "<[^>]+>", " "));
-            return OneLine(text);
+            return OneLine(label.Text);
         }
 
         void RenderLabel(Label label, Ctx ctx, Action gestures)
@@ -450,21 +377,11 @@ namespace Host
                 Numbered(ctx, label, string.IsNullOrWhiteSpace(text) ? IsIconOnly(label) ? "(icon)" : "(tap)" : text, gestures, null);
             else
                 Plain(ctx, text);
-
-            if (label.FormattedText == null || label.InputTransparent)
-                return;
-            foreach (var span in label.FormattedText.Spans)
-            {
-                if (!span.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
-                    continue;
-                var recognizers = span.GestureRecognizers;
-                Numbered(ctx, span, string.IsNullOrEmpty(span.Text) ? "(tap)" : OneLine(span.Text), () => SendTaps(label, recognizers), null);
-            }
         }
 
         static bool IsIconOnly(Label label)
         {
-            var raw = label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
+            var raw = label.Text;
             return !string.IsNullOrWhiteSpace(raw) && raw.Trim().All(c => c >= '\uE000' && c <= '\uF8FF' || char.IsWhiteSpace(c));
         }
 
@@ -472,13 +389,8 @@ namespace Host
         {
             var text = OneLine(button.Text);
             if (string.IsNullOrWhiteSpace(text))
-                text = ImageText(button.ImageSource) ?? (string.IsNullOrWhiteSpace(button.Text) ? "button" : "icon");
+                text = string.IsNullOrWhiteSpace(button.Text) ? "button" : "icon";
             var line = $"({text}){(button.IsEnabled ? "" : " (disabled)")}";
-            if (button.InputTransparent)
-            {
-                Plain(ctx, line);
-                return;
-            }
             Numbered(ctx, button, line, () =>
             {
                 if (!button.IsEnabled)
@@ -492,56 +404,12 @@ namespace Host
             }, null);
         }
 
-        void RenderImageButton(ImageButton button, Ctx ctx)
-        {
-            var line = $"({ImageText(button.Source) ?? "image button"}){(button.IsEnabled ? "" : " (disabled)")}";
-            if (button.InputTransparent)
-            {
-                Plain(ctx, line);
-                return;
-            }
-            Numbered(ctx, button, line, () =>
-            {
-                if (!button.IsEnabled)
-                {
-                    _phone.Note($"{line} is disabled; nothing happens");
-                    return;
-                }
-                ((IButtonController)button).SendPressed();
-                ((IButtonController)button).SendReleased();
-                ((IButtonController)button).SendClicked();
-            }, null);
-        }
-
-        void HookFocus(VisualElement element)
-        {
-            if (_focusHooks.TryGetValue(element, out _))
-                return;
-            _focusHooks.Add(element, null);
-            // What a renderer does for VisualElement.Focus() / Unfocus() called by the app.
-            element.FocusChangeRequested += (sender, args) =>
-            {
-                if (args.Focus)
-                    _phone.FocusElement(element);
-                else
-                    _phone.UnfocusElement(element);
-                args.Result = true;
-            };
-        }
-
         void RenderInput(InputView input, Ctx ctx, string kind, bool password, Action complete)
         {
-            HookFocus(input);
             var label = !string.IsNullOrEmpty(input.Placeholder) ? OneLine(input.Placeholder) : kind;
             var text = input.Text;
             string shown = string.IsNullOrEmpty(text) ? Empty : password ? "****" : OneLine(text);
-            bool editable = input.IsEnabled && !input.IsReadOnly;
-            var line = $"{label}: {shown}{(input.IsEnabled ? input.IsReadOnly ? " (read-only)" : "" : " (disabled)")}";
-            if (input.InputTransparent)
-            {
-                Plain(ctx, line);
-                return;
-            }
+            var line = $"{label}: {shown}{(input.IsEnabled ? "" : " (disabled)")}";
             Numbered(ctx, input, line,
                 () =>
                 {
@@ -550,11 +418,9 @@ namespace Host
                 },
                 value =>
                 {
-                    if (!editable)
-                        throw new InputException($"\"{label}\" is {(input.IsEnabled ? "read-only" : "disabled")}; nothing can be typed into it");
+                    if (!input.IsEnabled)
+                        throw new InputException($"\"{label}\" is disabled; nothing can be typed into it");
                     value = value ?? string.Empty;
-                    if (input.MaxLength >= 0 && value.Length > input.MaxLength)
-                        value = value.Substring(0, input.MaxLength);
                     _phone.FocusElement(input);
                     input.SetValueFromRenderer(InputView.TextProperty, value);
                     complete();
@@ -565,11 +431,6 @@ namespace Host
         void RenderToggle(View view, Ctx ctx, string text, BindableProperty property, bool tapValue)
         {
             var line = text + (view.IsEnabled ? "" : " (disabled)");
-            if (view.InputTransparent)
-            {
-                Plain(ctx, line);
-                return;
-            }
             Numbered(ctx, view, line,
                 () =>
                 {
@@ -596,30 +457,12 @@ namespace Host
             }
         }
 
-        static string RadioText(RadioButton radio)
-        {
-            switch (radio.Content)
-            {
-                case null: return radio.Value?.ToString() ?? "";
-                case string s: return OneLine(s);
-                case Label l: return LabelText(l);
-                case View _: return radio.Value?.ToString() ?? "";
-                default: return radio.Content.ToString();
-            }
-        }
-
         void RenderPicker(Picker picker, Ctx ctx)
         {
-            HookFocus(picker);
             var items = picker.Items;
             var selected = picker.SelectedIndex >= 0 && picker.SelectedIndex < items.Count ? OneLine(items[picker.SelectedIndex]) : Empty;
             var title = !string.IsNullOrEmpty(picker.Title) ? OneLine(picker.Title) : "picker";
             var line = $"{title}: {selected}{(picker.IsEnabled ? "" : " (disabled)")}";
-            if (picker.InputTransparent)
-            {
-                Plain(ctx, line);
-                return;
-            }
             Numbered(ctx, picker, line,
                 () =>
                 {
@@ -681,31 +524,8 @@ namespace Host
             }
         }
 
-        void RenderDatePicker(DatePicker picker, Ctx ctx)
-        {
-            HookFocus(picker);
-            var text = picker.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
-            var line = $"date: {text}{(picker.IsEnabled ? "" : " (disabled)")}";
-            Action<string> set = value =>
-            {
-                if (!picker.IsEnabled)
-                    throw new InputException("the date picker is disabled");
-                var date = ParseDate(value);
-                _phone.FocusElement(picker);
-                picker.SetValueFromRenderer(DatePicker.DateProperty, date.Date);
-                _phone.UnfocusElement(picker);
-            };
-            if (picker.InputTransparent)
-            {
-                Plain(ctx, line);
-                return;
-            }
-            Numbered(ctx, picker, line, () => OpenPrompt(picker, "Date (yyyy-MM-dd)", text, set), set);
-        }
-
         void RenderTimePicker(TimePicker picker, Ctx ctx)
         {
-            HookFocus(picker);
             var text = picker.Time.ToString(@"hh\:mm", CultureInfo.InvariantCulture);
             var line = $"time: {text}{(picker.IsEnabled ? "" : " (disabled)")}";
             Action<string> set = value =>
@@ -717,11 +537,6 @@ namespace Host
                 picker.SetValueFromRenderer(TimePicker.TimeProperty, time);
                 _phone.UnfocusElement(picker);
             };
-            if (picker.InputTransparent)
-            {
-                Plain(ctx, line);
-                return;
-            }
             Numbered(ctx, picker, line, () => OpenPrompt(picker, "Time (HH:mm)", text, set), set);
         }
 
@@ -750,17 +565,7 @@ namespace Host
                     return false;
                 }
                 return true;
-            }, accept: "OK", cancel: cancel, placeholder: title, initialValue: current));
-        }
-
-        internal static DateTime ParseDate(string value)
-        {
-            var text = (value ?? "").Trim();
-            string[] formats = { "yyyy-MM-dd", "yyyy/MM/dd", "dd/MM/yyyy", "d/M/yyyy", "dd-MM-yyyy", "yyyy-MM-ddTHH:mm:ss" };
-            if (DateTime.TryParseExact(text, formats, CultureInfo.InvariantCulture, DateTimeStyles.None, out var date)
-                || DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
-                return date;
-            throw new InputException($"\"{value}\" is not a date (use yyyy-MM-dd)");
+            }, cancel: cancel, placeholder: title, initialValue: current));
         }
 
         static double ParseNumber(string value)
@@ -780,34 +585,6 @@ namespace Host
             throw new InputException($"\"{value}\" is not a time (use HH:mm)");
         }
 
-        void RenderSlider(Slider slider, Ctx ctx)
-        {
-            var line = string.Format(CultureInfo.InvariantCulture, "slider: {0:0.##} ({1:0.##}..{2:0.##})", slider.Value, slider.Minimum, slider.Maximum);
-            Numbered(ctx, slider, line + (slider.IsEnabled ? "" : " (disabled)"), null, value =>
-            {
-                if (!slider.IsEnabled)
-                    throw new InputException("the slider is disabled");
-                slider.SetValueFromRenderer(Slider.ValueProperty, ParseNumber(value));
-            });
-        }
-
-        void RenderStepper(Stepper stepper, Ctx ctx)
-        {
-            var line = string.Format(CultureInfo.InvariantCulture, "stepper: {0:0.##} ({1:0.##}..{2:0.##}, +{3:0.##})", stepper.Value, stepper.Minimum, stepper.Maximum, stepper.Increment);
-            Numbered(ctx, stepper, line + (stepper.IsEnabled ? "" : " (disabled)"),
-                () =>
-                {
-                    if (stepper.IsEnabled)
-                        stepper.SetValueFromRenderer(Stepper.ValueProperty, Math.Min(stepper.Maximum, stepper.Value + stepper.Increment));
-                },
-                value =>
-                {
-                    if (!stepper.IsEnabled)
-                        throw new InputException("the stepper is disabled");
-                    stepper.SetValueFromRenderer(Stepper.ValueProperty, ParseNumber(value));
-                });
-        }
-
         internal static string ImageText(ImageSource source)
         {
             string text;
@@ -817,7 +594,6 @@ namespace Host
                 case FileImageSource file: text = file.File; break;
                 case UriImageSource uri: text = uri.Uri?.ToString(); break;
                 case StreamImageSource _: text = "stream"; break;
-                case FontImageSource font: text = "font " + font.Glyph; break;
                 default: text = source.GetType().Name; break;
             }
             return string.IsNullOrEmpty(text) ? null : $"<image: {text}>";
@@ -829,7 +605,6 @@ namespace Host
             switch (web.Source)
             {
                 case UrlWebViewSource u: url = u.Url; break;
-                case HtmlWebViewSource h: url = $"html, {h.Html?.Length ?? 0} chars"; break;
                 case null: url = "blank"; break;
                 default: url = web.Source.GetType().Name; break;
             }
@@ -849,24 +624,6 @@ namespace Host
                         if (!navigating.Cancel)
                             web.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, source.Url, WebNavigationResult.Success));
                     });
-                }
-            }
-        }
-
-        void RenderSwipeItems(SwipeView swipe, Ctx ctx)
-        {
-            var all = new[] { swipe.LeftItems, swipe.RightItems, swipe.TopItems, swipe.BottomItems };
-            foreach (var items in all)
-            {
-                if (items == null)
-                    continue;
-                foreach (var item in items.OfType<SwipeItem>())
-                {
-                    if (!item.IsVisible)
-                        continue;
-                    var swipeItem = item;
-                    Numbered(new Ctx(ctx.Indent + IndentStep), item, $"{{swipe: {OneLine(item.Text)}}}{(item.IsEnabled ? "" : " (disabled)")}",
-                        () => { if (swipeItem.IsEnabled) swipeItem.OnInvoked(); }, null);
                 }
             }
         }
@@ -1023,31 +780,10 @@ namespace Host
         void RenderCell(Cell cell, Ctx ctx, Action rowTap)
         {
             Action tap = cell.IsEnabled ? rowTap : null;
-            switch (cell)
-            {
-                case SwitchCell switchCell:
-                    Numbered(ctx, cell, $"{(switchCell.On ? "[x]" : "[ ]")} {OneLine(switchCell.Text)}{(cell.IsEnabled ? "" : " (disabled)")}",
-                        () => { if (switchCell.IsEnabled) switchCell.SetValueFromRenderer(SwitchCell.OnProperty, !switchCell.On); },
-                        value => switchCell.SetValueFromRenderer(SwitchCell.OnProperty, ParseBool(value)));
-                    break;
-                case EntryCell entryCell:
-                    var label = !string.IsNullOrEmpty(entryCell.Label) ? OneLine(entryCell.Label) : OneLine(entryCell.Placeholder) ?? "entry";
-                    Numbered(ctx, cell, $"{label}: {(string.IsNullOrEmpty(entryCell.Text) ? Empty : OneLine(entryCell.Text))}", tap,
-                        value =>
-                        {
-                            if (!entryCell.IsEnabled)
-                                throw new InputException($"\"{label}\" is disabled");
-                            entryCell.SetValueFromRenderer(EntryCell.TextProperty, value ?? "");
-                            entryCell.SendCompleted();
-                        });
-                    break;
-                default:
-                    if (tap != null)
-                        Container(ctx, cell, tap, inner => RenderCellContent(cell, inner));
-                    else
-                        Heading(ctx, "", inner => RenderCellContent(cell, inner));
-                    break;
-            }
+            if (tap != null)
+                Container(ctx, cell, tap, inner => RenderCellContent(cell, inner));
+            else
+                Heading(ctx, "", inner => RenderCellContent(cell, inner));
 
             if (cell.HasContextActions)
             {
@@ -1065,23 +801,8 @@ namespace Host
         {
             switch (cell)
             {
-                case ImageCell imageCell:
-                    Plain(ctx, ImageText(imageCell.ImageSource));
-                    Plain(ctx, OneLine(imageCell.Text));
-                    Plain(ctx, OneLine(imageCell.Detail));
-                    break;
-                case TextCell textCell:
-                    Plain(ctx, OneLine(textCell.Text));
-                    Plain(ctx, OneLine(textCell.Detail));
-                    break;
                 case ViewCell viewCell:
                     RenderElement(viewCell.View, ctx);
-                    break;
-                case SwitchCell switchCell:
-                    Plain(ctx, $"{(switchCell.On ? "[x]" : "[ ]")} {OneLine(switchCell.Text)}");
-                    break;
-                case EntryCell entryCell:
-                    Plain(ctx, $"{entryCell.Label}: {entryCell.Text}");
                     break;
                 default:
                     Plain(ctx, cell?.GetType().Name);
@@ -1089,31 +810,7 @@ namespace Host
             }
         }
 
-        // ------------------------------------------------------------------ TableView
-
-        void RenderTableView(TableView table, Ctx ctx)
-        {
-            var root = table.Root;
-            if (root == null)
-                return;
-            if (!string.IsNullOrEmpty(root.Title))
-                Plain(ctx, "## " + OneLine(root.Title));
-            var model = ((ITableViewController)table).Model;
-            foreach (var section in root)
-            {
-                if (!string.IsNullOrEmpty(section.Title))
-                    Plain(ctx, "# " + OneLine(section.Title));
-                foreach (var cell in section.ToList())
-                {
-                    if (cell is ViewCell viewCell && (viewCell.View == null || !viewCell.View.IsVisible))
-                        continue;
-                    var tapped = cell;
-                    RenderCell(cell, ctx, () => model.RowSelected(tapped));
-                }
-            }
-        }
-
-        // ------------------------------------------------------------------ CollectionView / CarouselView
+        // ------------------------------------------------------------------ CarouselView
 
         ItemsCache ItemsCacheOf(ItemsView items)
         {
@@ -1124,7 +821,6 @@ namespace Host
                 foreach (var view in cache.Views.Values)
                     items.RemoveLogicalChild(view);
                 cache.Views.Clear();
-                cache.Appeared.Clear();
             }
             return cache;
         }
@@ -1138,8 +834,6 @@ namespace Host
             }
             else
             {
-                if (template is DataTemplateSelector selector)
-                    template = selector.SelectTemplate(item, owner);
                 var content = template.CreateContent();
                 view = content as View ?? (content as ViewCell)?.View;
                 if (view == null)
@@ -1150,143 +844,33 @@ namespace Host
             return view;
         }
 
-        /// <summary>A header / footer / empty view: a View as is, or data shown through its template (or as text).</summary>
-        void RenderSupplementary(ItemsView owner, ItemsCache cache, string slot, object data, DataTemplate template, Ctx ctx)
-        {
-            if (data == null && template == null)
-                return;
-            if (data is View view)
-            {
-                if (view.Parent == null)
-                    owner.AddLogicalChild(view);
-                RenderElement(view, ctx);
-                return;
-            }
-            if (template == null)
-            {
-                Plain(ctx, OneLine(data?.ToString()));
-                return;
-            }
-            if (!cache.Extras.TryGetValue(slot, out var entry) || !ReferenceEquals(entry.Data, data))
-            {
-                if (entry.View != null)
-                    owner.RemoveLogicalChild(entry.View);
-                entry = (data, CreateItemView(owner, template, data));
-                cache.Extras[slot] = entry;
-            }
-            RenderElement(entry.View, ctx);
-        }
-
         void RenderItemsView(ItemsView items, Ctx ctx)
         {
             var cache = ItemsCacheOf(items);
-            var structured = items as StructuredItemsView;
-            if (structured != null)
-                RenderSupplementary(items, cache, "header", structured.Header, structured.HeaderTemplate, ctx);
 
             var all = items.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
             var occurrences = new Occurrences();
-            var grouped = items as GroupableItemsView;
-            int total = 0, index = 0;
-            var firstShown = new List<int>();
 
             void RenderItem(object item, Ctx itemCtx)
             {
-                int position = index++;
                 var key = occurrences.Next(item);
                 if (!cache.Views.TryGetValue(key, out var view))
                 {
                     view = CreateItemView(items, items.ItemTemplate, item);
                     cache.Views[key] = view;
                 }
-                if (cache.Appeared.Add(key))
-                    firstShown.Add(position);
                 if (!view.IsVisible)
                     return;
-                if (items is SelectableItemsView selectable && selectable.SelectionMode != SelectionMode.None && items.IsEnabled)
-                {
-                    bool selected = selectable.SelectionMode == SelectionMode.Single
-                        ? Equals(selectable.SelectedItem, item)
-                        : selectable.SelectedItems?.Contains(item) == true;
-                    Container(itemCtx, view, () => Select(selectable, item), inner => RenderElement(view, inner),
-                        text => selected ? text + " (selected)" : text);
-                }
-                else
-                {
-                    RenderElement(view, itemCtx);
-                }
+                RenderElement(view, itemCtx);
             }
 
-            if (all.Count == 0)
-            {
-                RenderSupplementary(items, cache, "empty", items.EmptyView, items.EmptyViewTemplate, ctx);
-            }
-            else if (grouped != null && grouped.IsGrouped)
-            {
-                int groupIndex = -1;
-                foreach (var group in all)
-                {
-                    groupIndex++;
-                    if (grouped.GroupHeaderTemplate != null)
-                        RenderSupplementaryGroup(items, cache, "gh", group, groupIndex, grouped.GroupHeaderTemplate, ctx);
-                    else
-                        Plain(ctx, "# " + OneLine(group?.ToString()));
-                    var members = (group as IEnumerable)?.Cast<object>().ToList() ?? new List<object>();
-                    total += members.Count;
-                    foreach (var member in members)
-                        RenderItem(member, ctx);
-                    if (grouped.GroupFooterTemplate != null)
-                        RenderSupplementaryGroup(items, cache, "gf", group, groupIndex, grouped.GroupFooterTemplate, ctx);
-                }
-            }
-            else
-            {
-                total = all.Count;
-                foreach (var item in all)
-                    RenderItem(item, ctx);
-            }
-
-            if (structured != null)
-                RenderSupplementary(items, cache, "footer", structured.Footer, structured.FooterTemplate, ctx);
+            foreach (var item in all)
+                RenderItem(item, ctx);
 
             foreach (var gone in cache.Views.Keys.Where(k => !occurrences.Seen.Contains(k)).ToList())
             {
                 items.RemoveLogicalChild(cache.Views[gone]);
                 cache.Views.Remove(gone);
-            }
-            cache.Appeared.RemoveWhere(k => !occurrences.Seen.Contains(k));
-
-            // Paging the way a phone does it: reaching the last items (for the first time) asks for more.
-            if (items.RemainingItemsThreshold >= 0 && total > 0 && firstShown.Any(p => p >= total - 1 - items.RemainingItemsThreshold))
-                _r.After.Add(() => items.SendRemainingItemsThresholdReached());
-        }
-
-        void RenderSupplementaryGroup(ItemsView owner, ItemsCache cache, string kind, object group, int groupIndex, DataTemplate template, Ctx ctx)
-        {
-            var key = kind + ":" + groupIndex;
-            if (!cache.Extras.TryGetValue(key, out var entry) || !ReferenceEquals(entry.Data, group))
-            {
-                if (entry.View != null)
-                    owner.RemoveLogicalChild(entry.View);
-                entry = (group, CreateItemView(owner, template, group));
-                cache.Extras[key] = entry;
-            }
-            Heading(ctx, kind == "gh" ? "# " : "", inner => RenderElement(entry.View, inner));
-        }
-
-        static void Select(SelectableItemsView view, object item)
-        {
-            switch (view.SelectionMode)
-            {
-                case SelectionMode.Single:
-                    view.SetValueFromRenderer(SelectableItemsView.SelectedItemProperty, item);
-                    break;
-                case SelectionMode.Multiple:
-                    var selection = view.SelectedItems.ToList();
-                    if (!selection.Remove(item))
-                        selection.Add(item);
-                    view.UpdateSelectedItems(selection);
-                    break;
             }
         }
     }
