@@ -123,7 +123,7 @@ namespace VelvoTec.ViewModel
             byte[] fileBytes;
             using (var memoryStream = new MemoryStream())
             {
-                file.GetStream().CopyTo(memoryStream);
+                using (var fileStream = file.GetStream()) fileStream.CopyTo(memoryStream);
                 fileBytes = memoryStream.ToArray();
             }
             ServicioCreate.FotoDocumentacionFinal = fileBytes;

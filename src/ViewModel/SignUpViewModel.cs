@@ -161,26 +161,22 @@ namespace VelvoTec.ViewModel
                 // about once per second while the bytes are empty, up to 10 passes. If all passes
                 // stay empty, fileBytes stays empty and is still assigned below.
                 int tryCount = 0;
-                file.GetStream().CopyTo(memoryStream);
+                using (var fileStream = file.GetStream()) fileStream.CopyTo(memoryStream);
                 fileBytes = memoryStream.ToArray();
                 while (tryCount < 10)
                 {
                     if (fileBytes.Count() == 0)
                     {
-                        file.GetStream().CopyTo(memoryStream);
+                        using (var fileStream = file.GetStream()) fileStream.CopyTo(memoryStream);
                         fileBytes = memoryStream.ToArray();
                         await Task.Delay(1000);
                     }
                     tryCount++;
                 }
             }
-            // The preview reads from a separate stream over the same bytes, so it outlives the
-            // disposed memoryStream.
-            Stream stream = new MemoryStream(fileBytes);
-
-            // The factory returns the same stream instance on every call, so the image is read
-            // from one stream and not rebuilt per call.
-            var image = ImageSource.FromStream(() => stream);
+            // The factory returns a new stream over the same bytes on every call, so the preview
+            // outlives the disposed memoryStream and can be loaded again.
+            var image = ImageSource.FromStream(() => new MemoryStream(fileBytes));
 
             // Only work photo slots set IsAnyPhotoPicked. A profile photo alone does not satisfy
             // the work-photo check in GuardarCommand.
@@ -243,22 +239,20 @@ namespace VelvoTec.ViewModel
                 // This retry loop works the same way as in TakePicture: up to 10 rereads, about
                 // one second apart, while the bytes are empty.
                 int tryCount = 0;
-                file.GetStream().CopyTo(memoryStream);
+                using (var fileStream = file.GetStream()) fileStream.CopyTo(memoryStream);
                 fileBytes = memoryStream.ToArray();
                 while (tryCount < 10)
                 {
                     if (fileBytes.Count() == 0)
                     {
-                        file.GetStream().CopyTo(memoryStream);
+                        using (var fileStream = file.GetStream()) fileStream.CopyTo(memoryStream);
                         fileBytes = memoryStream.ToArray();
                         await Task.Delay(1000);
                     }
                     tryCount++;
                 }
             }
-            Stream stream = new MemoryStream(fileBytes);
-
-            var image = ImageSource.FromStream(() => stream);
+            var image = ImageSource.FromStream(() => new MemoryStream(fileBytes));
 
             // As with the camera, only slots 1 to 3 mark a work photo as present.
             switch (foto)

@@ -145,8 +145,6 @@ namespace VelvoTec.ViewModel
                             res.Result.Categorias = res.Result.Categorias.OrderBy(x => x.IdCategoriaPadre).ToList();
 
                         Solicitud = res.Result;
-                        // If Categorias is null, CategoriasList keeps its value from the previous
-                        // request.
                         if (Solicitud.Categorias != null)
                         {
                             List<string> categoria = new List<string>();
@@ -157,6 +155,8 @@ namespace VelvoTec.ViewModel
                             string listStringCat = string.Join(", ", categoria);
                             CategoriasList = listStringCat;
                         }
+                        else
+                            CategoriasList = "";
                     }
 
                     IsLoading = false;

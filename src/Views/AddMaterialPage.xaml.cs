@@ -162,7 +162,7 @@ namespace VelvoTec.Views
                     if (decimal.TryParse(e.NewTextValue, out _))
                     {
                         var a = decimal.Parse(e.NewTextValue);
-                        var b = a / _vm.Material.Cantidad;
+                        var b = _vm.Material.Cantidad == 0 ? 0 : a / _vm.Material.Cantidad;
 
                         ImporteUnitario.Text = Math.Round(b, 2).ToString();
                         if (BitConverter.GetBytes(decimal.GetBits(a)[3])[2] > 2)
@@ -184,7 +184,7 @@ namespace VelvoTec.Views
 
         private void GuardarButton_OnClicked(object sender, EventArgs e)
         {
-            _vm.Material.Importe = decimal.Parse(ImporteTotal.Text);
+            _vm.Material.Importe = decimal.TryParse(ImporteTotal.Text, out var importe) ? importe : 0;
             _vm.GuardarCommand.Execute(null);
         }
 

@@ -87,9 +87,9 @@ namespace VelvoTec.Views
 
 	    private async void AgregarButton_OnClicked(object sender, EventArgs e)
 	    {
-		    // Empty or blank quantity is rejected before parsing; text that is not a decimal gets
-		    // a different message.
-		    if (string.IsNullOrWhiteSpace(TxtCantidadAgregar.Text))
+		    // Empty or blank quantity, or a number of zero or less, is rejected; text that is not a
+		    // decimal gets a different message.
+		    if (string.IsNullOrWhiteSpace(TxtCantidadAgregar.Text) || decimal.TryParse(TxtCantidadAgregar.Text, out var escrita) && escrita <= 0)
 		    {
 			    DisplayAlert(resmgr.GetString("Error", ci), resmgr.GetString("CantidadMayorCero", ci), resmgr.GetString("Ok", ci));
 			    return;

@@ -53,7 +53,7 @@ namespace VelvoTec.Views
 
             avatar.GestureRecognizers.Add(new TapGestureRecognizer(async (view) =>
             {
-                var action = await DisplayActionSheet(resmgr.GetString("SeleccioneFoto", ci), resmgr.GetString("Cancelar", ci), null, resmgr.GetString("Camara", ci));
+                var action = await DisplayActionSheet(resmgr.GetString("SeleccioneFoto", ci), resmgr.GetString("Cancelar", ci), null, resmgr.GetString("Camara", ci), resmgr.GetString("Galeria", ci));
 
                 // DisplayActionSheet returns the text of the tapped button, so the choice is
                 // matched by comparing against the same localized strings built with the same

@@ -67,7 +67,8 @@ namespace VelvoTec.Views
                 Type = PinType.Place,
                 Label = string.IsNullOrEmpty(direccion) ? "-" : direccion,
                 Position = new Position(latitud, longitud),
-                IsDraggable = false
+                IsDraggable = false,
+                Icon = icon
             };
 
             map.Pins.Clear();

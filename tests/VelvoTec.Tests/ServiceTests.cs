@@ -96,6 +96,10 @@ namespace VelvoTec.Tests
             h.Phone.TypeInto("Unitario", "2.5");
             Assert.Contains("entry: 10.0", h.Screen);
             h.Phone.Tap(h.Number("Total", before: true));
+            h.Phone.TypeInto("Cantidad:", "0");
+            h.Phone.TypeInto("Total", "8");
+            Assert.Empty(h.Phone.Errors);
+            h.Phone.TypeInto("Cantidad:", "4");
             h.Phone.TypeInto("Total", "12");
             Assert.Contains("entry: 3", h.Screen);
             h.Phone.TapText("(Guardar)");
@@ -109,6 +113,14 @@ namespace VelvoTec.Tests
             h.Expect("¡Material eliminado!", "Aceptar");
             h.Until("$350.50");
             Assert.DoesNotContain("Codo PVC", h.Screen);
+
+            h.Phone.TapText("(Agregar)");
+            h.Expect("Desde", "Otro");
+            h.Phone.TypeInto("Descripción", "Tapón");
+            h.Phone.TypeInto("Cantidad:", "1");
+            h.Phone.TapText("(Guardar)");
+            h.Expect("Se han guardado tus cambios con éxito", "Aceptar");
+            h.Until("Tapón");
         }
 
         [Fact]
@@ -129,6 +141,9 @@ namespace VelvoTec.Tests
             h.Phone.TapText("Tubo PVC");
             h.Until("Existencia");
 
+            h.Phone.TapText("(Agregar)");
+            h.Expect("Cantidad mínima 1", "Aceptar");
+            h.Phone.TypeInto("¡COTIZA!", "0");
             h.Phone.TapText("(Agregar)");
             h.Expect("Cantidad mínima 1", "Aceptar");
             h.Phone.TypeInto("¡COTIZA!", "dos");
