@@ -5,9 +5,9 @@ namespace VelvoTec.Views
 {
     public partial class ProductosInventarioPage : ContentPage
     {
-        private static object LoadProductoTemplate() => new bm().LoadDataTemplate();
+        private static object LoadProductoTemplate() => new ProductoTemplateLoader().LoadDataTemplate();
 
-        private sealed partial class bm
+        private sealed class ProductoTemplateLoader
         {
             /// <summary>
             /// Builds a fresh view tree on every call, so each row gets its own card rather than
