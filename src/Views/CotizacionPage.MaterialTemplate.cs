@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using FFImageLoading.Forms;
 using VelvoTec.Helpers;
 using VelvoTec.Views.Shared;
@@ -183,7 +182,7 @@ namespace VelvoTec.Views
 		{
 			// Runs the XAML translate extension in code; ProvideValue gets null because no XAML
 			// service provider exists here.
-			return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue (null);
+			return (string)new TranslateExtension { Text = key }.ProvideValue (null);
 		}
 	}
 }

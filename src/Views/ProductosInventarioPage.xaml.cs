@@ -3,7 +3,6 @@ using VelvoTec.Models;
 using VelvoTec.Views.Common;
 using System;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace VelvoTec.Views
 {
@@ -317,7 +316,7 @@ namespace VelvoTec.Views
         private static string Translate(string key)
         {
             // ProvideValue is called with no service provider, and its result is cast to string.
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private static Label CreateFiltroLabel(string key)

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Xamarin.Forms.Xaml;
 using VelvoTec.Helpers;
 using VelvoTec.Views.Shared;
 using System.Runtime.CompilerServices;
@@ -214,7 +213,7 @@ namespace VelvoTec.Views
 			// ProvideValue is called with a null service provider, so TranslateExtension must not
 			// read from it; captions are resolved once here and do not follow a later language
 			// change.
-			return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue (null);
+			return (string)new TranslateExtension { Text = key }.ProvideValue (null);
 		}
 
 		private object FindResource (string key)

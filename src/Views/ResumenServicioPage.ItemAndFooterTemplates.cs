@@ -2,7 +2,6 @@ using VelvoTec.Helpers;
 using VelvoTec.Views.Common;
 using VelvoTec.Views.Templates;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace VelvoTec.Views
 {
@@ -31,7 +30,7 @@ namespace VelvoTec.Views
             terminarButton.SetBinding(GradientButton.CommandProperty, new Binding("TerminarServicioCommand"));
             // ProvideValue is called with a null service provider, so the translated
             // "FinalizarServ" text is resolved once, when the button is built.
-            terminarButton.Text = (string)((IMarkupExtension)new TranslateExtension { Text = "FinalizarServ" }).ProvideValue(null);
+            terminarButton.Text = (string)new TranslateExtension { Text = "FinalizarServ" }.ProvideValue(null);
 
             var layout = new StackLayout
             {

@@ -1,7 +1,6 @@
 using VelvoTec.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Xamarin.Forms.Xaml;
 
 namespace VelvoTec.Views
 {
@@ -141,7 +140,7 @@ namespace VelvoTec.Views
         {
             // Passes a null service provider, so the translation must work without a target
             // object; the key itself names the translated string.
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private static Color ResourceColor(string key)
