@@ -32,7 +32,7 @@ namespace VelvoTec.Models
 			return await modelBase.GetAsync(parameters);
 		}
 
-		public async Task<RootObject<ProductoInventario>> GetAsycn(long idProductoInventario)
+		public async Task<RootObject<ProductoInventario>> GetAsync(long idProductoInventario)
 		{
 			ModelBase<ProductoInventario> modelBase = new ModelBase<ProductoInventario>(ApiControllerName);
 			var parameters = new Dictionary<string, object>

@@ -197,7 +197,7 @@ namespace VelvoTec.ViewModel
             IsLoading = false;
         }
 
-        public async Task ElimianrMaterial(long idMaterial)
+        public async Task EliminarMaterial(long idMaterial)
         {
             IsLoading = true;
             MaterialesModel model = new MaterialesModel();
@@ -248,17 +248,17 @@ namespace VelvoTec.ViewModel
         public RelayCommand<long> EliminarCommand
         {
             get => new RelayCommand<long>
-                (async (long IdServicioMateriall) =>
+                (async (long idServicioMaterial) =>
                 {
                     foreach (var material in Materiales)
                     {
-                        if (material.IdServicioMaterial == IdServicioMateriall)
+                        if (material.IdServicioMaterial == idServicioMaterial)
                         {
                             // Materials that are not Editable are never sent for deletion; the
                             // user gets an error message instead.
                             if (material.Editable)
                             {
-                                await ElimianrMaterial(IdServicioMateriall);
+                                await EliminarMaterial(idServicioMaterial);
                             }
                             else
                             {

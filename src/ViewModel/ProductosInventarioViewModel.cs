@@ -146,7 +146,7 @@ namespace VelvoTec.ViewModel
             IsLoading = true;
             InventarioProductoModel model = new InventarioProductoModel();
 
-            var res = await model.GetAsycn(idProductoInventario);
+            var res = await model.GetAsync(idProductoInventario);
 
             if (res.Error)
             {
