@@ -130,14 +130,13 @@ namespace VelvoTec.Views
                 if (!string.IsNullOrWhiteSpace(e.NewTextValue))
                 {
 
-                    if (decimal.TryParse(e.NewTextValue, out decimal a))
+                    if (decimal.TryParse(e.NewTextValue, out decimal unitario))
                     {
-                        a = decimal.Parse(e.NewTextValue);
-                        var b = a * _vm.Material.Cantidad;
+                        var total = unitario * _vm.Material.Cantidad;
 
-                        ImporteTotal.Text = Math.Round(b, 2).ToString();
-                        if (BitConverter.GetBytes(decimal.GetBits(a)[3])[2] > 2)
-                            ImporteUnitario.Text = Math.Round(a, 2).ToString();
+                        ImporteTotal.Text = Math.Round(total, 2).ToString();
+                        if (BitConverter.GetBytes(decimal.GetBits(unitario)[3])[2] > 2)
+                            ImporteUnitario.Text = Math.Round(unitario, 2).ToString();
                     }
                     else
                     {
@@ -159,14 +158,13 @@ namespace VelvoTec.Views
             {
                 if (!string.IsNullOrWhiteSpace(e.NewTextValue))
                 {
-                    if (decimal.TryParse(e.NewTextValue, out _))
+                    if (decimal.TryParse(e.NewTextValue, out decimal total))
                     {
-                        var a = decimal.Parse(e.NewTextValue);
-                        var b = _vm.Material.Cantidad == 0 ? 0 : a / _vm.Material.Cantidad;
+                        var unitario = _vm.Material.Cantidad == 0 ? 0 : total / _vm.Material.Cantidad;
 
-                        ImporteUnitario.Text = Math.Round(b, 2).ToString();
-                        if (BitConverter.GetBytes(decimal.GetBits(a)[3])[2] > 2)
-                            ImporteTotal.Text = Math.Round(a, 2).ToString();
+                        ImporteUnitario.Text = Math.Round(unitario, 2).ToString();
+                        if (BitConverter.GetBytes(decimal.GetBits(total)[3])[2] > 2)
+                            ImporteTotal.Text = Math.Round(total, 2).ToString();
                     }
                     else
                     {

@@ -72,10 +72,10 @@ namespace VelvoTec.Views
 	    private void ListView_OnItemTapped(object sender, ItemTappedEventArgs e)
 	    {
 		    // Only taps on a ProductoInventario open a product; anything else is ignored.
-		    var listView = e.Item as ProductoInventario;
-		    if (listView != null)
+		    var producto = e.Item as ProductoInventario;
+		    if (producto != null)
 		    {
-			    _vm.BuscarProducto(listView.IdProductoInventario);
+			    _vm.BuscarProducto(producto.IdProductoInventario);
 		    }
 	    }
 

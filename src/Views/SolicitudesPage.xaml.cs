@@ -27,13 +27,13 @@ namespace VelvoTec.Views
         {
             string link = ((Image)sender).Source.ToString().Replace("Uri: ", "");
 
-            ImagenPage coincidenciaPage = new ImagenPage(link);
+            ImagenPage imagenPage = new ImagenPage(link);
 
             bool existePageStack = Navigation.NavigationStack.Any(x => x.GetType() == typeof(ImagenPage));
             bool existePageModal = Navigation.ModalStack.Any(x => x.GetType() == typeof(ImagenPage));
 
             if (!existePageStack && !existePageModal)
-                Navigation.PushAsync(coincidenciaPage);
+                Navigation.PushAsync(imagenPage);
         }
 
         private void VmOnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
