@@ -13,7 +13,7 @@ namespace VelvoTec.Views
             NavigationPage.SetHasNavigationBar(this, false);
             InitializeComponent();           
 
-            MainText.Text = $"{DateTime.Now.Year} ©LorvoMex"; ;
+            MainText.Text = $"{DateTime.Now.Year} ©LorvoMex";
 
             FenrelorLogo.GestureRecognizers.Add(new TapGestureRecognizer(async (view) =>
             {

@@ -39,7 +39,7 @@ namespace VelvoTec.Views
 			
 			MessagingCenter.Subscribe<AddMaterialViewModel, bool>(this, "MaterialAdded", Callback);
 			
-			resmgr =  new ResourceManager("VelvoTec.Resources.AppResources",typeof(TranslateExtension).GetTypeInfo().Assembly); ;
+			resmgr =  new ResourceManager("VelvoTec.Resources.AppResources",typeof(TranslateExtension).GetTypeInfo().Assembly);
 			ci = CrossMultilingual.Current.CurrentCultureInfo;
 		}
 
