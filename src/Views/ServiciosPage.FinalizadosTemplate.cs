@@ -9,7 +9,6 @@ namespace VelvoTec.Views
         private sealed class FinalizadosTemplateLoader
         {
             internal ServiciosPage root;
-            internal object[] parentValues;
 
             /// <summary>
             /// Builds a fresh card for each call, wrapped in a MyViewCell. The bindings use

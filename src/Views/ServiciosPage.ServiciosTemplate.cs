@@ -9,7 +9,6 @@ namespace VelvoTec.Views
         private sealed class ServiciosTemplateLoader
         {
             internal ServiciosPage root;
-            internal object[] parentValues;
 
             internal object LoadDataTemplate() => root.CreateServicioCell();
         }

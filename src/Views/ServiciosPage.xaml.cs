@@ -77,7 +77,6 @@ namespace VelvoTec.Views
             listViewEspera.SetBinding(ListView.RefreshCommandProperty, "BuscarFinalizadosCommand");
             var finalizadosTemplate = new DataTemplate();
             var finalizadosLoader = new FinalizadosTemplateLoader { root = this };
-            finalizadosLoader.parentValues = new object[] { finalizadosTemplate, listViewEspera, listFinalizados, wrapper, rootGrid, this };
             ((IDataTemplate)finalizadosTemplate).LoadTemplate = finalizadosLoader.LoadDataTemplate;
             listViewEspera.ItemTemplate = finalizadosTemplate;
             listFinalizados.Children.Add(listViewEspera);
@@ -106,7 +105,6 @@ namespace VelvoTec.Views
             listView.ItemTapped += ListView_OnItemTapped;
             var serviciosTemplate = new DataTemplate();
             var serviciosLoader = new ServiciosTemplateLoader { root = this };
-            serviciosLoader.parentValues = new object[] { serviciosTemplate, listView, listaServicios, wrapper, rootGrid, this };
             ((IDataTemplate)serviciosTemplate).LoadTemplate = serviciosLoader.LoadDataTemplate;
             listView.ItemTemplate = serviciosTemplate;
             listaServicios.Children.Add(listView);
